@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Avalonia.Media.Imaging;
+using CommunityToolkit.Mvvm.ComponentModel;
+using XboxDownload.Helpers.Network;
+
+namespace XboxDownload.Models.Store;
+
+public class StoreSearchResult : ObservableObject
+{
+    private string title = string.Empty;
+    public string Title
+    {
+        get => title;
+        set
+        {
+            if (!EqualityComparer<string>.Default.Equals(title, value))
+            {
+                OnPropertyChanging(nameof(Title));
+                title = value;
+                OnPropertyChanged(nameof(Title));
+            }
+        }
+    }
+    private string productId = string.Empty;
+    public string ProductId
+    {
+        get => productId;
+        set
+        {
+            if (!EqualityComparer<string>.Default.Equals(productId, value))
+            {
+                OnPropertyChanging(nameof(ProductId));
+                productId = value;
+                OnPropertyChanged(nameof(ProductId));
+            }
+        }
+    }
+    private Bitmap? iconBitmap;
+    public Bitmap? IconBitmap
+    {
+        get => iconBitmap;
+        set
+        {
+            if (!EqualityComparer<Bitmap?>.Default.Equals(iconBitmap, value))
+            {
+                OnPropertyChanging(nameof(IconBitmap));
+                iconBitmap = value;
+                OnPropertyChanged(nameof(IconBitmap));
+            }
+        }
+    }
+    /// <summary>
+    /// Leaves IconBitmap unchanged when url is not absolute, the response is null, or the status is
+    /// not a success. Image data that cannot be decoded makes the Bitmap constructor throw to the
+    /// caller.
+    /// </summary>
+    public async Task LoadIconFromUrlAsync(string url)
+    {
+        if (!Uri.IsWellFormedUriString(url, UriKind.Absolute))
+        {
+            return;
+        }
+
+        HttpResponseMessage? response = await HttpClientHelper.SendRequestAsync(url);
+        try
+        {
+            if (response is not null && response.IsSuccessStatusCode)
+            {
+                // The whole body is buffered first, so the stream only has to live until the
+                // Bitmap is built.
+                byte[] bytes = await response.Content.ReadAsByteArrayAsync();
+                using MemoryStream steam = new(bytes);
+                IconBitmap = new Bitmap(steam);
+            }
+        }
+        finally
+        {
+            // Runs even when reading or decoding throws.
+            response?.Dispose();
+        }
+    }
+}
