@@ -6,7 +6,7 @@ using XboxDownload.ViewModels.Dialog;
 
 namespace XboxDownload.Views.Dialog;
 
-public class ImportHostDialog : Window
+public partial class ImportHostDialog : Window
 {
     public ImportHostDialog()
     {
@@ -20,15 +20,5 @@ public class ImportHostDialog : Window
             CloseDialog = () => this.Close(),
         };
         DataContext = viewModel;
-    }
-
-    [ExcludeFromCodeCoverage]
-    [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.0.1.0")]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-        }
     }
 }

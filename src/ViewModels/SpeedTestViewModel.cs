@@ -1,0 +1,7 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
+namespace XboxDownload.ViewModels;
+
+public partial class SpeedTestViewModel : ObservableObject
+{
+}

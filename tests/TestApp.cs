@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Headless;
+using Avalonia.Interactivity;
+using Avalonia.LogicalTree;
+using Avalonia.Threading;
+using CommunityToolkit.Mvvm.DependencyInjection;
+using XboxDownload.ViewModels;
+using XboxDownload.Views;
+using XboxDownload.Views.Dialog;
+
+[assembly: Avalonia.Headless.AvaloniaTestApplication(typeof(XboxDownload.Tests.TestApp))]
+[assembly: Avalonia.Headless.AvaloniaTestIsolation(Avalonia.Headless.AvaloniaTestIsolationLevel.PerAssembly)]
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace XboxDownload.Tests;
+
+/// <summary>The program's App on the headless platform, with the desktop lifetime it starts with.</summary>
+public static class TestApp
+{
+    private static readonly List<Window> Opened = [];
+
+    public static AppBuilder BuildAvaloniaApp()
+    {
+        Window.WindowOpenedEvent.AddClassHandler(typeof(Window), (sender, _) => Opened.Add((Window)sender!));
+        var builder = AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+        // What SetupWithLifetime would set; the headless session sets the builder up itself.
+        typeof(AppBuilder).GetField("_lifetime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+            .SetValue(builder, new ClassicDesktopStyleApplicationLifetime());
+        return builder;
+    }
+
+    public static IClassicDesktopStyleApplicationLifetime Desktop =>
+        (IClassicDesktopStyleApplicationLifetime)Application.Current!.ApplicationLifetime!;
+
+    public static T Vm<T>() where T : class => Ioc.Default.GetRequiredService<T>();
+
+    /// <summary>A main window made as App makes it, shown.</summary>
+    public static MainWindow ShowMainWindow()
+    {
+        var window = new MainWindow { DataContext = Vm<MainWindowViewModel>() };
+        Desktop.MainWindow = window;
+        window.Show();
+        return window;
+    }
+
+    /// <summary>Waits for a window of type T to open and returns it.</summary>
+    public static async Task<T> WaitWindow<T>(int seconds = 20) where T : Window
+    {
+        for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end;)
+        {
+            var window = Opened.OfType<T>().FirstOrDefault(w => w.IsVisible);
+            if (window is not null) return window;
+            Dispatcher.UIThread.RunJobs();
+            await Task.Delay(20);
+        }
+        throw new TimeoutException(typeof(T).Name + " did not open");
+    }
+
+    /// <summary>Waits for the message box, answers it (first button: OK/Yes) and returns its text.</summary>
+    public static async Task<string> Answer(bool yes = true)
+    {
+        var box = await WaitWindow<MessageBox>();
+        var text = box.GetLogicalDescendants().OfType<TextBlock>().First().Text!;
+        var buttons = box.GetLogicalDescendants().OfType<Button>().ToList();
+        (yes ? buttons[0] : buttons[^1]).RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        return text;
+    }
+
+    public static T Find<T>(this Control root, string name) where T : Control =>
+        root.GetLogicalDescendants().OfType<T>().First(c => c.Name == name);
+}
