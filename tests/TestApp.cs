@@ -72,6 +72,15 @@ public static class TestApp
         return text;
     }
 
+    /// <summary>Waits until the browser stand-in (stubs/bin/xdg-open) has been given the URL.</summary>
+    public static async Task<bool> BrowserOpened(string url)
+    {
+        var log = Environment.GetEnvironmentVariable("BROWSER_LOG")!;
+        for (var i = 0; i < 100; i++, await Task.Delay(50))
+            if (System.IO.File.Exists(log) && System.IO.File.ReadAllLines(log).Contains(url)) return true;
+        return false;
+    }
+
     public static T Find<T>(this Control root, string name) where T : Control =>
         root.GetLogicalDescendants().OfType<T>().First(c => c.Name == name);
 }

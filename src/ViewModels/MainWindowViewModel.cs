@@ -1,10 +1,14 @@
 using System;
+using System.Text.Json;
 using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using XboxDownload.Helpers.Network;
 using XboxDownload.Helpers.Resources;
+using XboxDownload.Helpers.Utilities;
+using XboxDownload.Views.Dialog;
 
 namespace XboxDownload.ViewModels;
 
@@ -51,15 +55,49 @@ public partial class MainWindowViewModel(
         return Task.CompletedTask;
     }
 
+    public const string Project = "https://github.com/dortalio/XboxDownload";
+
+    /// <summary>Compares the latest release on GitHub with this version, and offers its page when newer.</summary>
     [RelayCommand]
-    private Task CheckUpdateAsync() => Task.CompletedTask;
+    private static async Task CheckUpdateAsync()
+    {
+        var json = await HttpClientHelper.GetStringContentAsync("https://api.github.com/repos/dortalio/XboxDownload/releases/latest");
+        Version? latest = null;
+        string? page = null;
+        try
+        {
+            using var document = JsonDocument.Parse(json ?? "");
+            latest = Version.Parse(document.RootElement.GetProperty("tag_name").GetString()!.TrimStart('v'));
+            page = document.RootElement.GetProperty("html_url").GetString();
+        }
+        catch (Exception)
+        {
+            // Handled below: no version read.
+        }
+        var current = typeof(App).Assembly.GetName().Version!;
+        if (latest is null || page is null)
+            await MessageBox.ShowAsync(ResourceHelper.GetString("Update.Failed"));
+        else if (latest <= current)
+            await MessageBox.ShowAsync(string.Format(ResourceHelper.GetString("Update.Latest"), current.ToString(3)));
+        else if (await MessageBox.ShowAsync(string.Format(ResourceHelper.GetString("Update.NewVersion"), latest), true))
+            CommonHelper.OpenUrl(page);
+    }
 
     [RelayCommand]
-    private static void AppDownload(string url) { }
+    private static void AppDownload(string url) => CommonHelper.OpenUrl(url);
 
     [RelayCommand]
-    private Task InstallRootCertificateAsync() => Task.CompletedTask;
+    private static Task InstallRootCertificateAsync() => SetRootCertificateAsync(true);
 
     [RelayCommand]
-    private Task UninstallRootCertificateAsync() => Task.CompletedTask;
+    private static Task UninstallRootCertificateAsync() => SetRootCertificateAsync(false);
+
+    private static async Task SetRootCertificateAsync(bool install)
+    {
+        var error = await CertificateHelper.SetTrustedAsync(install);
+        var key = install ? "RootCertificate.Installed" : "RootCertificate.Uninstalled";
+        await MessageBox.ShowAsync(error is null
+            ? ResourceHelper.GetString(key)
+            : string.Format(ResourceHelper.GetString("RootCertificate.Failed"), error));
+    }
 }

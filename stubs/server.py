@@ -1,0 +1,146 @@
+#!/usr/bin/env python3
+"""Stand-in for the outside web servers the program calls (no internet here).
+
+An HTTP proxy on 127.0.0.1:PROXY_PORT: CONNECT host:443 is answered with TLS for that host, signed by a CA
+made at start and written to CA_FILE. Each address the program calls is answered by a route below, computed
+from the data files in stubs/data. Also serves TLS directly on 127.0.0.1:443 (a DoH server's proxy IP).
+"""
+import datetime, json, os, socket, ssl, sys, tempfile, threading
+from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+from urllib.parse import urlsplit, parse_qs
+from cryptography import x509
+from cryptography.hazmat.primitives import hashes, serialization
+from cryptography.hazmat.primitives.asymmetric import ec
+from cryptography.x509.oid import NameOID
+
+HERE = os.path.dirname(os.path.abspath(__file__))
+PROXY_PORT = int(os.environ.get("PROXY_PORT", "8877"))
+CA_FILE = os.environ.get("CA_FILE", os.path.join(HERE, "ca.pem"))
+
+
+def data(name):
+    with open(os.path.join(HERE, "data", name), encoding="utf-8") as f:
+        return json.load(f)
+
+
+def make_cert(name, issuer_key=None, issuer=None):
+    key = ec.generate_private_key(ec.SECP256R1())
+    subject = x509.Name([x509.NameAttribute(NameOID.COMMON_NAME, name)])
+    now = datetime.datetime.now(datetime.timezone.utc)
+    builder = (x509.CertificateBuilder().subject_name(subject).issuer_name(issuer or subject)
+               .public_key(key.public_key()).serial_number(x509.random_serial_number())
+               .not_valid_before(now - datetime.timedelta(days=1)).not_valid_after(now + datetime.timedelta(days=30)))
+    if issuer is None:
+        builder = builder.add_extension(x509.BasicConstraints(ca=True, path_length=None), critical=True)
+        builder = builder.add_extension(x509.KeyUsage(False, False, False, False, False, True, True, False, False), critical=True)
+        builder = builder.add_extension(x509.SubjectKeyIdentifier.from_public_key(key.public_key()), critical=False)
+    else:
+        builder = builder.add_extension(x509.SubjectAlternativeName([x509.DNSName(name)]), critical=False)
+    return key, builder.sign(issuer_key or key, hashes.SHA256())
+
+
+CA_KEY, CA_CERT = make_cert("Stand-in Test CA")
+with open(CA_FILE, "wb") as f:
+    f.write(CA_CERT.public_bytes(serialization.Encoding.PEM))
+CONTEXTS, LOCK = {}, threading.Lock()
+
+
+def context_for(host):
+    with LOCK:
+        if host not in CONTEXTS:
+            key, cert = make_cert(host, CA_KEY, CA_CERT.subject)
+            with tempfile.NamedTemporaryFile("wb", suffix=".pem", delete=False) as f:
+                f.write(cert.public_bytes(serialization.Encoding.PEM))
+                f.write(key.private_bytes(serialization.Encoding.PEM, serialization.PrivateFormat.PKCS8,
+                                          serialization.NoEncryption()))
+            ctx = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+            ctx.load_cert_chain(f.name)
+            os.unlink(f.name)
+            ctx.sni_callback = lambda sock, name, _: setattr(sock, "context", context_for(name)) if name else None
+            CONTEXTS[host] = ctx
+        return CONTEXTS[host]
+
+
+ROUTES = {}  # host -> function(handler, path, query) -> (status, content type, body bytes)
+
+
+def route(*hosts):
+    def register(fn):
+        for h in hosts:
+            ROUTES[h] = fn
+        return fn
+    return register
+
+
+def as_json(value, status=200):
+    return status, "application/json", json.dumps(value).encode()
+
+
+@route("api.github.com")
+def github(h, path, query):
+    if path != "/repos/dortalio/XboxDownload/releases/latest":
+        return as_json({"message": "Not Found"}, 404)
+    newest = max((r for r in data("releases.json") if not r["prerelease"]), key=lambda r: r["published_at"])
+    return as_json(dict(newest, html_url="https://github.com/dortalio/XboxDownload/releases/tag/" + newest["tag_name"]))
+
+
+class Handler(BaseHTTPRequestHandler):
+    protocol_version = "HTTP/1.1"
+
+    def log_message(self, fmt, *args):
+        sys.stderr.write("stand-in: " + (fmt % args) + "\n")
+
+    def do_CONNECT(self):
+        host = self.path.rsplit(":", 1)[0]
+        self.send_response(200, "Connection established")
+        self.end_headers()
+        try:
+            tls = context_for(host).wrap_socket(self.connection, server_side=True)
+        except (ssl.SSLError, OSError):
+            self.close_connection = True
+            return
+        Handler(tls, self.client_address, self.server)
+        self.close_connection = True
+
+    def answer(self):
+        url = urlsplit(self.path)
+        host = (url.hostname or self.headers.get("Host", "")).split(":")[0]
+        length = int(self.headers.get("Content-Length") or 0)
+        self.body = self.rfile.read(length) if length else b""
+        fn = ROUTES.get(host)
+        try:
+            status, ctype, body, *extra = fn(self, url.path, parse_qs(url.query)) if fn else (502, "text/plain", b"no route")
+        except Exception as e:  # an answer the data cannot give
+            status, ctype, body, extra = 500, "text/plain", repr(e).encode(), []
+        self.send_response(status)
+        self.send_header("Content-Type", ctype)
+        for name, value in (extra[0] if extra else {}).items():
+            self.send_header(name, value)
+        self.send_header("Content-Length", str(len(body)))
+        self.end_headers()
+        if self.command != "HEAD":
+            self.wfile.write(body)
+
+    do_GET = do_POST = do_HEAD = answer
+
+
+def serve_direct_tls():
+    """127.0.0.1:443: TLS named by SNI, for requests sent to a proxy IP instead of the server's name."""
+    listener = socket.create_server(("127.0.0.1", 443))
+    while True:
+        conn, addr = listener.accept()
+
+        def one(conn=conn, addr=addr):
+            try:
+                tls = context_for("localhost").wrap_socket(conn, server_side=True)
+                Handler(tls, addr, None)
+            except (ssl.SSLError, OSError):
+                conn.close()
+        threading.Thread(target=one, daemon=True).start()
+
+
+if __name__ == "__main__":
+    threading.Thread(target=serve_direct_tls, daemon=True).start()
+    server = ThreadingHTTPServer(("127.0.0.1", PROXY_PORT), Handler)
+    print(f"stand-in: proxy on 127.0.0.1:{PROXY_PORT}, CA in {CA_FILE}", flush=True)
+    server.serve_forever()
