@@ -49,6 +49,15 @@ public static class TestApp
         return window;
     }
 
+    /// <summary>Shows the main window on the tab that holds the view T, and returns the view.</summary>
+    public static T ShowTab<T>(string tabName) where T : Control
+    {
+        var window = ShowMainWindow();
+        window.Find<TabItem>(tabName).IsSelected = true;
+        Dispatcher.UIThread.RunJobs();
+        return window.GetLogicalDescendants().OfType<T>().First();
+    }
+
     /// <summary>Waits for a window of type T to open and returns it.</summary>
     public static async Task<T> WaitWindow<T>(int seconds = 20) where T : Window
     {
