@@ -84,6 +84,55 @@ def github(h, path, query):
     return as_json(dict(newest, html_url="https://github.com/dortalio/XboxDownload/releases/tag/" + newest["tag_name"]))
 
 
+def catalog_product(p, region):
+    """A display-catalog product with its list price in the market's currency, or None where it is not sold."""
+    if region in p["not_sold"]:
+        return None
+    currency = dict(pair.split(":") for pair in data("catalog.json")["currency"].split())[region]
+    price = round(p["usd"] * data("rates.json")[currency], 2)
+    return {"ProductId": p["id"], "LocalizedProperties": [{"ProductTitle": p["title"]}],
+            "DisplaySkuAvailabilities": [{"Availabilities": [{"OrderManagementData": {
+                "Price": {"ListPrice": price, "CurrencyCode": currency}}}]}]}
+
+
+@route("displaycatalog.mp.microsoft.com")
+def display_catalog(h, path, query):
+    products, region = data("catalog.json")["products"], query["market"][0].upper()
+    if path.endswith("/autosuggest"):
+        text = query["query"][0].lower()
+        found = [{"ProductId": p["id"], "Title": p["title"], "Type": "Game",
+                  "Icon": "//store-images.s-microsoft.com/image/apps." + p["id"]}
+                 for p in products if text in p["title"].lower() and region not in p["not_sold"]]
+        return as_json({"Results": [{"ProductFamilyName": "Games", "Products": found}] if found else [],
+                        "TotalResultCount": len(found)})
+    if path.endswith("/products/lookup"):
+        wanted = {p["id"] for p in products if p["legacy"] == query["value"][0].lower()}
+    else:
+        wanted = set(query["bigIds"][0].upper().split(","))
+    found = [catalog_product(p, region) for p in products if p["id"] in wanted]
+    return as_json({"Products": [p for p in found if p]})
+
+
+@route("store-images.s-microsoft.com")
+def icon(h, path, query):
+    """A small PNG in a colour computed from the product ID."""
+    import struct, zlib
+    rgb = zlib.crc32(path.encode()).to_bytes(4, "big")[:3]
+    raw = b"".join(b"\0" + rgb * 16 for _ in range(16))
+    chunk = lambda t, d: struct.pack(">I", len(d)) + t + d + struct.pack(">I", zlib.crc32(t + d))
+    png = (b"\x89PNG\r\n\x1a\n" + chunk(b"IHDR", struct.pack(">IIBBBBB", 16, 16, 8, 2, 0, 0, 0))
+           + chunk(b"IDAT", zlib.compress(raw)) + chunk(b"IEND", b""))
+    return 200, "image/png", png
+
+
+@route("open.er-api.com")
+def exchange_rates(h, path, query):
+    rates, base = data("rates.json"), path.rsplit("/", 1)[-1].upper()
+    if base not in rates:
+        return as_json({"result": "error", "error-type": "unsupported-code"}, 404)
+    return as_json({"result": "success", "base_code": base, "rates": {c: r / rates[base] for c, r in rates.items()}})
+
+
 class Handler(BaseHTTPRequestHandler):
     protocol_version = "HTTP/1.1"
 

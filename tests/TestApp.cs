@@ -58,18 +58,22 @@ public static class TestApp
         return window.GetLogicalDescendants().OfType<T>().First();
     }
 
-    /// <summary>Waits for a window of type T to open and returns it.</summary>
-    public static async Task<T> WaitWindow<T>(int seconds = 20) where T : Window
+    /// <summary>Runs the UI's jobs until the condition holds; false after the time is up.</summary>
+    public static async Task<bool> Until(Func<bool> condition, int seconds = 20)
     {
-        for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end;)
+        for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; await Task.Delay(20))
         {
-            var window = Opened.OfType<T>().FirstOrDefault(w => w.IsVisible);
-            if (window is not null) return window;
             Dispatcher.UIThread.RunJobs();
-            await Task.Delay(20);
+            if (condition()) return true;
         }
-        throw new TimeoutException(typeof(T).Name + " did not open");
+        return false;
     }
+
+    /// <summary>Waits for a window of type T to open and returns it.</summary>
+    public static async Task<T> WaitWindow<T>() where T : Window =>
+        await Until(() => Opened.OfType<T>().Any(w => w.IsVisible))
+            ? Opened.OfType<T>().Last(w => w.IsVisible)
+            : throw new TimeoutException(typeof(T).Name + " did not open");
 
     /// <summary>Waits for the message box, answers it (first button: OK/Yes) and returns its text.</summary>
     public static async Task<string> Answer(bool yes = true)
@@ -85,9 +89,7 @@ public static class TestApp
     public static async Task<bool> BrowserOpened(string url)
     {
         var log = Environment.GetEnvironmentVariable("BROWSER_LOG")!;
-        for (var i = 0; i < 100; i++, await Task.Delay(50))
-            if (System.IO.File.Exists(log) && System.IO.File.ReadAllLines(log).Contains(url)) return true;
-        return false;
+        return await Until(() => System.IO.File.Exists(log) && System.IO.File.ReadAllLines(log).Contains(url), 5);
     }
 
     public static T Find<T>(this Control root, string name) where T : Control =>
