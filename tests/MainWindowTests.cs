@@ -58,6 +58,10 @@ public class MainWindowTests
         Assert.Equal(ThemeVariant.Default, Application.Current.RequestedThemeVariant);
     }
 
+}
+
+public class ExitTests
+{
     [AvaloniaFact]
     public void Exit_SavesSettingsThatTheNextStartReads()
     {

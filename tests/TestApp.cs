@@ -17,6 +17,7 @@ using XboxDownload.Views.Dialog;
 [assembly: Avalonia.Headless.AvaloniaTestApplication(typeof(XboxDownload.Tests.TestApp))]
 [assembly: Avalonia.Headless.AvaloniaTestIsolation(Avalonia.Headless.AvaloniaTestIsolationLevel.PerAssembly)]
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Xunit.TestCollectionOrderer("XboxDownload.Tests.ExitLast", "XboxDownload.Tests")]
 
 namespace XboxDownload.Tests;
 
@@ -40,11 +41,10 @@ public static class TestApp
 
     public static T Vm<T>() where T : class => Ioc.Default.GetRequiredService<T>();
 
-    /// <summary>A main window made as App makes it, shown.</summary>
+    /// <summary>The main window that App made at start, shown.</summary>
     public static MainWindow ShowMainWindow()
     {
-        var window = new MainWindow { DataContext = Vm<MainWindowViewModel>() };
-        Desktop.MainWindow = window;
+        var window = (MainWindow)Desktop.MainWindow!;
         window.Show();
         return window;
     }
@@ -94,4 +94,12 @@ public static class TestApp
 
     public static T Find<T>(this Control root, string name) where T : Control =>
         root.GetLogicalDescendants().OfType<T>().First(c => c.Name == name);
+}
+
+
+/// <summary>Exit shuts the dispatcher down, so its test runs after all others.</summary>
+public class ExitLast : Xunit.ITestCollectionOrderer
+{
+    public IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(IEnumerable<Xunit.Abstractions.ITestCollection> collections) =>
+        collections.OrderBy(c => c.DisplayName.EndsWith(nameof(ExitTests)));
 }
