@@ -133,6 +133,33 @@ def exchange_rates(h, path, query):
     return as_json({"result": "success", "base_code": base, "rates": {c: r / rates[base] for c, r in rates.items()}})
 
 
+def package_header(p):
+    """The first 4 KiB of an Xbox package (XVD header) built from a packages.json entry."""
+    import struct, uuid
+    created = datetime.datetime.fromisoformat(p["created"]).replace(tzinfo=datetime.timezone.utc)
+    filetime = int((created - datetime.datetime(1601, 1, 1, tzinfo=datetime.timezone.utc)).total_seconds() * 10 ** 7)
+    header = bytearray(4096)
+    header[0x200:0x208] = b"msft-xvd"
+    struct.pack_into("<qQ", header, 0x210, filetime, p["drive_size"])
+    for offset, key in ((0x220, "content_id"), (0x39C, "product_id"), (0x3AC, "build_id")):
+        header[offset:offset + 16] = uuid.UUID(p[key]).bytes_le
+    struct.pack_into("<4H", header, 0x3BC, *p["version"])
+    return bytes(header)
+
+
+@route("assets1.xboxlive.com", "assets2.xboxlive.com")
+def package(h, path, query):
+    """Packages by file name, with Range support; the bytes after the header read as zeros."""
+    p = data("packages.json").get(path.rsplit("/", 1)[-1])
+    if p is None:
+        return 404, "text/plain", b"not found"
+    header, size = package_header(p), p["drive_size"]
+    first, _, last = h.headers.get("Range", "bytes=0-4095")[6:].partition("-")
+    first, last = int(first), min(int(last or size - 1), size - 1, int(first) + (1 << 20))
+    body = (header[first:last + 1] + bytes(max(0, last + 1 - max(first, len(header)))))[:last + 1 - first]
+    return 206, "application/octet-stream", body, {"Content-Range": f"bytes {first}-{last}/{size}"}
+
+
 class Handler(BaseHTTPRequestHandler):
     protocol_version = "HTTP/1.1"
 

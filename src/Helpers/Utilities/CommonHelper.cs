@@ -43,6 +43,15 @@ public static class CommonHelper
     public static void WriteJson<T>(string fileName, T value) =>
         File.WriteAllText(AppDataPath(fileName), JsonSerializer.Serialize(value, JsonOptions));
 
+    /// <summary>A byte count in readable units, such as 1.50 GB.</summary>
+    public static string FormatSize(double bytes)
+    {
+        string[] units = ["B", "KB", "MB", "GB", "TB", "PB"];
+        var unit = 0;
+        for (; bytes >= 1024 && unit < units.Length - 1; unit++) bytes /= 1024;
+        return $"{bytes:0.##} {units[unit]}";
+    }
+
     /// <summary>Opens a URL in the default browser.</summary>
     public static void OpenUrl(string url)
     {

@@ -1,12 +1,15 @@
+using XboxDownload.Helpers.Utilities;
+
 namespace XboxDownload.Models.Storage;
 
-public class StorageMappingEntry
+public class StorageMappingEntry(DiskHelper.Disk disk, string mode = "")
 {
-    public int Index { get; init; }
-    public string Model { get; init; } = string.Empty;
-    public string SerialNumber { get; init; } = string.Empty;
-    public string FormatSize { get; init; } = string.Empty;
-    public string Mode { get; init; } = string.Empty;
-    public int Partitions { get; init; }
-    public string DriveLetter { get; init; } = string.Empty;
+    public DiskHelper.Disk Disk { get; } = disk;
+    public int Index => Disk.Index;
+    public string Model => Disk.Model;
+    public string SerialNumber => Disk.SerialNumber;
+    public string FormatSize => CommonHelper.FormatSize(Disk.Size);
+    public string Mode { get; } = mode;
+    public int Partitions => Disk.Partitions;
+    public string DriveLetter => Disk.DriveLetter;
 }
