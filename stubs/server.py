@@ -160,6 +160,24 @@ def package(h, path, query):
     return 206, "application/octet-stream", body, {"Content-Range": f"bytes {first}-{last}/{size}"}
 
 
+@route("cloudflare-dns.com", "security.cloudflare-dns.com", "dns.google", "dns.quad9.net", "dns.alidns.com", "doh.pub")
+def doh(h, path, query):
+    """DNS over HTTPS (RFC 8484), A and AAAA answered from zone.json, NXDOMAIN for other names."""
+    import base64, ipaddress, struct
+    msg = base64.urlsafe_b64decode(query["dns"][0] + "=" * (-len(query["dns"][0]) % 4)) if "dns" in query else h.body
+    i, labels = 12, []
+    while msg[i]:
+        labels.append(msg[i + 1:i + 1 + msg[i]].decode())
+        i += msg[i] + 1
+    qtype, zone = int.from_bytes(msg[i + 1:i + 3], "big"), data("zone.json")
+    name = ".".join(labels).lower()
+    found = [ipaddress.ip_address(a).packed for a in zone.get(name, [])]
+    found = [a for a in found if len(a) == (16 if qtype == 28 else 4)]
+    head = msg[:2] + bytes([0x81, 0x80 | (0 if name in zone else 3)]) + struct.pack(">HHHH", 1, len(found), 0, 0)
+    answers = b"".join(b"\xc0\x0c" + struct.pack(">HHIH", qtype, 1, 60, len(a)) + a for a in found)
+    return 200, "application/dns-message", head + msg[12:i + 5] + answers
+
+
 class Handler(BaseHTTPRequestHandler):
     protocol_version = "HTTP/1.1"
 

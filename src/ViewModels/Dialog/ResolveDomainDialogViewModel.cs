@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using XboxDownload.Models.Services;
 
 namespace XboxDownload.ViewModels.Dialog;
 
@@ -22,12 +23,8 @@ public partial class ResolveDomainDialogViewModel(ServiceViewModel serviceViewMo
     [RelayCommand] private void UpdateSelection(string action) { }
 }
 
-public partial class ResolveHostMappingEntry : ObservableObject
+public partial class ResolveHostMappingEntry(DohServerOption server) : DohServerEntry(server)
 {
-    [ObservableProperty] private bool _isSelect = true, _useProxy;
     [ObservableProperty] private string _resolvedIp = string.Empty, _location = string.Empty;
     [ObservableProperty] private long? _delay;
-    public string Name { get; init; } = string.Empty;
-    public string Url { get; init; } = string.Empty;
-    public bool CanEditProxy { get; init; }
 }
