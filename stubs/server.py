@@ -178,6 +178,14 @@ def doh(h, path, query):
     return 200, "application/dns-message", head + msg[12:i + 5] + answers
 
 
+@route("rules.example")
+def cealing_host(h, path, query):
+    """The Cealing-Host rule list: an array of [domains, SNI, IP] from the records of cealing-host.json."""
+    if path != "/Cealing-Host/Cealing-Host.json":
+        return 404, "text/plain", b"not found"
+    return as_json([[r["domains"], r["sni"], r["ip"]] for r in data("cealing-host.json")])
+
+
 class Handler(BaseHTTPRequestHandler):
     protocol_version = "HTTP/1.1"
 

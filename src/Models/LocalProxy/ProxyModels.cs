@@ -6,6 +6,7 @@ public partial class ProxyModels : ObservableObject
 {
     [ObservableProperty] private bool _isChecked;
     public string Display { get; init; } = string.Empty;
+    public string[] Rules { get; init; } = [];
 }
 
 public partial class DohModels : ObservableObject
