@@ -186,6 +186,18 @@ def cealing_host(h, path, query):
     return as_json([[r["domains"], r["sni"], r["ip"]] for r in data("cealing-host.json")])
 
 
+@route("ip-api.com")
+def ip_location(h, path, query):
+    """The place of an address, from the ranges of iplocation.json."""
+    import ipaddress
+    ip = ipaddress.ip_address(path.rsplit("/", 1)[-1])
+    for r in data("iplocation.json"):
+        first, last = ipaddress.ip_address(r["from"]), ipaddress.ip_address(r["to"])
+        if first.version == ip.version and first <= ip <= last:
+            return as_json(dict({k: v for k, v in r.items() if k not in ("from", "to")}, status="success", query=str(ip)))
+    return as_json({"status": "fail", "message": "reserved range", "query": str(ip)})
+
+
 class Handler(BaseHTTPRequestHandler):
     protocol_version = "HTTP/1.1"
 
