@@ -1,8 +1,8 @@
-using System;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using XboxDownload.ViewModels;
+using XboxDownload.Helpers.Utilities;
 using XboxDownload.Views.Dialog;
 
 namespace XboxDownload.Views;
@@ -11,22 +11,9 @@ public partial class HostView : UserControl
 {
     public HostView() => InitializeComponent();
 
-    private void ShowImportHostDialogAsync(object? sender, RoutedEventArgs e) =>
-        ShowDialog(new ImportHostDialog((HostViewModel)DataContext!));
+    private void ShowImportHostDialog(object? sender, RoutedEventArgs e) =>
+        new ImportHostDialog((HostViewModel)DataContext!).ShowOver(this);
 
-    private void ShowResolveDomainDialogAsync(object? sender, RoutedEventArgs e) =>
-        ShowDialog(new ResolveDomainDialog(Ioc.Default.GetRequiredService<ServiceViewModel>(), (HostViewModel)DataContext!));
-
-    private async void ShowDialog(Window dialog)
-    {
-        try
-        {
-            if (TopLevel.GetTopLevel(this) is Window window)
-                await dialog.ShowDialog(window);
-        }
-        catch (Exception ex)
-        {
-            Console.WriteLine($"Error in show dialog: {ex}");
-        }
-    }
+    private void ShowResolveDomainDialog(object? sender, RoutedEventArgs e) =>
+        new ResolveDomainDialog(Ioc.Default.GetRequiredService<ServiceViewModel>(), (HostViewModel)DataContext!).ShowOver(this);
 }

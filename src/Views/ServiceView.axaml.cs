@@ -1,8 +1,8 @@
-using System;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using XboxDownload.ViewModels;
+using XboxDownload.Helpers.Utilities;
 using XboxDownload.Views.Dialog;
 
 namespace XboxDownload.Views;
@@ -11,22 +11,9 @@ public partial class ServiceView : UserControl
 {
     public ServiceView() => InitializeComponent();
 
-    private void ShowLocalProxyDialogAsync(object? sender, RoutedEventArgs e) =>
-        ShowDialog(new LocalProxyDialog(Ioc.Default.GetRequiredService<ServiceViewModel>()));
+    private void ShowLocalProxyDialog(object? sender, RoutedEventArgs e) =>
+        new LocalProxyDialog(Ioc.Default.GetRequiredService<ServiceViewModel>()).ShowOver(this);
 
-    private void ShowDohServerDialogAsync(object? sender, RoutedEventArgs e) =>
-        ShowDialog(new DohServerDialog(Ioc.Default.GetRequiredService<ServiceViewModel>()));
-
-    private async void ShowDialog(Window dialog)
-    {
-        try
-        {
-            if (TopLevel.GetTopLevel(this) is Window window)
-                await dialog.ShowDialog(window);
-        }
-        catch (Exception ex)
-        {
-            Console.WriteLine($"Error in show dialog: {ex}");
-        }
-    }
+    private void ShowDohServerDialog(object? sender, RoutedEventArgs e) =>
+        new DohServerDialog(Ioc.Default.GetRequiredService<ServiceViewModel>()).ShowOver(this);
 }

@@ -1,7 +1,7 @@
-using System;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using XboxDownload.ViewModels;
+using XboxDownload.Helpers.Utilities;
 using XboxDownload.Views.Dialog;
 
 namespace XboxDownload.Views;
@@ -10,16 +10,6 @@ public partial class StoreView : UserControl
 {
     public StoreView() => InitializeComponent();
 
-    private async void ShowPriceComparisonAsync(object? sender, RoutedEventArgs e)
-    {
-        try
-        {
-            if (TopLevel.GetTopLevel(this) is Window window && DataContext is StoreViewModel vm)
-                await new PriceComparisonDialog(vm).ShowDialog(window);
-        }
-        catch (Exception ex)
-        {
-            Console.WriteLine($"Error in show dialog: {ex}");
-        }
-    }
+    private void ShowPriceComparison(object? sender, RoutedEventArgs e) =>
+        new PriceComparisonDialog((StoreViewModel)DataContext!).ShowOver(this);
 }

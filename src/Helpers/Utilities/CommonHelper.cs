@@ -19,6 +19,20 @@ public static class CommonHelper
             ? desktop.Windows.FirstOrDefault(window => window.IsActive) ?? desktop.MainWindow
             : null;
 
+    /// <summary>Shows a dialog over the window of a control; being async void, it writes out its own errors.</summary>
+    public static async void ShowOver(this Window dialog, Control owner)
+    {
+        try
+        {
+            if (TopLevel.GetTopLevel(owner) is Window window)
+                await dialog.ShowDialog(window);
+        }
+        catch (Exception ex)
+        {
+            Console.WriteLine($"Error in show dialog: {ex}");
+        }
+    }
+
     /// <summary>The path of a file in the program's folder under the user's application data.</summary>
     public static string AppDataPath(string fileName)
     {
