@@ -106,7 +106,7 @@ public class StorageTests
         Assert.Null(DiskHelper.ReadMode(image));
 
         var vm = OpenStorage();
-        var disk = new DiskHelper.Disk(1, "Disk", "SN", "USB", "External hard disk media", 1 << 30, 1, "E:", "GPT");
+        var disk = new DiskHelper.Disk(1, "Disk", "SN", "USB", 1 << 30, 1, "E:", "GPT");
         vm.SelectedEntry = new StorageMappingEntry(disk, "Xbox");
         Assert.True(vm.IsEnablePcMode && !vm.IsEnableXboxMode);
         vm.SelectedEntry = new StorageMappingEntry(disk, "PC");

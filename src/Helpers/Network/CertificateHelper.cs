@@ -32,19 +32,14 @@ public static class CertificateHelper
 
     public static string RootCertificatePem => RootCertificate.ExportCertificatePem();
 
-    /// <summary>Puts the root certificate into the system's trust store, or takes it out. Null on success, else the error.</summary>
+    /// <summary>
+    /// Puts the root certificate into the trust store of Linux or macOS (the menu is not offered on Windows), or
+    /// takes it out. Null on success, else the error.
+    /// </summary>
     public static async Task<string?> SetTrustedAsync(bool install)
     {
         try
         {
-            if (OperatingSystem.IsWindows())
-            {
-                using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
-                store.Open(OpenFlags.ReadWrite);
-                if (install) store.Add(RootCertificate);
-                else store.Remove(RootCertificate);
-                return null;
-            }
             var pem = CommonHelper.AppDataPath("RootCA.crt");
             await File.WriteAllTextAsync(pem, RootCertificatePem);
             if (OperatingSystem.IsMacOS())

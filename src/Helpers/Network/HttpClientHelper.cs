@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace XboxDownload.Helpers.Network;
@@ -20,13 +19,12 @@ public static class HttpClientHelper
     };
 
     /// <summary>The response, or null when the request fails.</summary>
-    public static async Task<HttpResponseMessage?> SendRequestAsync(string url, HttpMethod? method = null,
-        string? content = null, Dictionary<string, string>? headers = null, HttpClient? client = null)
+    public static async Task<HttpResponseMessage?> SendRequestAsync(string url,
+        Dictionary<string, string>? headers = null, HttpClient? client = null)
     {
         try
         {
-            using var request = new HttpRequestMessage(method ?? HttpMethod.Get, url);
-            if (content is not null) request.Content = new StringContent(content, Encoding.UTF8, "application/json");
+            using var request = new HttpRequestMessage(HttpMethod.Get, url);
             foreach (var (name, value) in headers ?? [])
                 request.Headers.TryAddWithoutValidation(name, value);
             return await (client ?? Client).SendAsync(request);
@@ -38,9 +36,9 @@ public static class HttpClientHelper
     }
 
     /// <summary>The body of a successful response, or null.</summary>
-    public static async Task<string?> GetStringContentAsync(string url, Dictionary<string, string>? headers = null)
+    public static async Task<string?> GetStringContentAsync(string url)
     {
-        using var response = await SendRequestAsync(url, headers: headers);
+        using var response = await SendRequestAsync(url);
         if (response is not { IsSuccessStatusCode: true }) return null;
         try
         {

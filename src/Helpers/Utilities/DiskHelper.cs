@@ -12,8 +12,7 @@ namespace XboxDownload.Helpers.Utilities;
 /// <summary>Physical disks on Windows (management queries, diskpart) and their first sector's boot signature.</summary>
 public static class DiskHelper
 {
-    public record Disk(int Index, string Model, string SerialNumber, string InterfaceType, string MediaType,
-        ulong Size, int Partitions, string DriveLetter, string PartitionScheme)
+    public record Disk(int Index, string Model, string SerialNumber, string InterfaceType, ulong Size, int Partitions, string DriveLetter, string PartitionScheme)
     {
         public string DevicePath => $@"\\.\PhysicalDrive{Index}";
         public bool IsSystem => DriveLetter.Contains(Environment.GetEnvironmentVariable("SystemDrive") ?? "C:");
@@ -32,7 +31,7 @@ public static class DiskHelper
                 .Select(l => l["DeviceID"].ToString());
             var scheme = partitions.Select(p => p["Type"]?.ToString()?.StartsWith("GPT") == true ? "GPT" : "MBR").FirstOrDefault() ?? "";
             return new Disk(Convert.ToInt32(drive["Index"]), $"{drive["Model"]}", $"{drive["SerialNumber"]}".Trim(),
-                $"{drive["InterfaceType"]}", $"{drive["MediaType"]}", Convert.ToUInt64(drive["Size"] ?? 0UL),
+                $"{drive["InterfaceType"]}", Convert.ToUInt64(drive["Size"] ?? 0UL),
                 Convert.ToInt32(drive["Partitions"] ?? 0), string.Join(" ", letters), scheme);
         }).OrderBy(d => d.Index).ToList();
     }
