@@ -94,7 +94,7 @@ public partial class LocalProxyDialogViewModel : ObservableObject
     [RelayCommand]
     private void ApplyProxyRule(ProxyModels model)
     {
-        var lines = Lines(RulesText).Except(model.Rules).ToList();
+        var lines = Lines(RulesText).Where(line => !model.Rules.Contains(line)).ToList();
         RulesText = string.Join(Environment.NewLine, lines);
         if (!model.IsChecked) return;
         var start = RulesText.Length + (lines.Count > 0 ? Environment.NewLine.Length : 0);
