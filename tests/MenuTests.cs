@@ -1,6 +1,7 @@
 using System.IO;
 using System.Threading.Tasks;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input.Platform;
 using XboxDownload.ViewModels;
 using XboxDownload.ViewModels.Dialog;
 using XboxDownload.Views.Dialog;
@@ -39,7 +40,7 @@ public class MenuTests
         vm.OpenUrlCommand.Execute(null);
         Assert.True(await TestApp.BrowserOpened(vm.Project));
         await vm.CopyCommand.ExecuteAsync(null);
-        Assert.Equal("TExampleDonationAddress0000000000000", await dialog.Clipboard!.GetTextAsync());
+        Assert.Equal("TExampleDonationAddress0000000000000", await dialog.Clipboard!.TryGetTextAsync());
 
         TestApp.Vm<MainWindowViewModel>().SwitchLanguageCommand.Execute("zh-Hans");
         try

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input.Platform;
 using XboxDownload.Helpers.Utilities;
 using XboxDownload.Models.Storage;
 using XboxDownload.ViewModels;
@@ -42,7 +43,7 @@ public class StorageTests
         Assert.True(vm.IsCopyContentId && !vm.IsRename && vm.IsProductId2);
 
         await vm.CopyContentIdCommand.ExecuteAsync(null);
-        Assert.Equal(vm.ContentId, await TestApp.ShowMainWindow().Clipboard!.GetTextAsync());
+        Assert.Equal(vm.ContentId, await TestApp.ShowMainWindow().Clipboard!.TryGetTextAsync());
 
         await vm.QueryContentIdCommand.ExecuteAsync(vm.ProductId2);
         Assert.Equal(5, TestApp.Vm<MainWindowViewModel>().SelectedTabIndex);
