@@ -17,7 +17,7 @@ using XboxDownload.Views.Dialog;
 [assembly: Avalonia.Headless.AvaloniaTestApplication(typeof(XboxDownload.Tests.TestApp))]
 [assembly: Avalonia.Headless.AvaloniaTestIsolation(Avalonia.Headless.AvaloniaTestIsolationLevel.PerAssembly)]
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-[assembly: Xunit.TestCollectionOrderer("XboxDownload.Tests.ExitLast", "XboxDownload.Tests")]
+[assembly: Xunit.TestCollectionOrderer(typeof(XboxDownload.Tests.ExitLast))]
 
 namespace XboxDownload.Tests;
 
@@ -41,10 +41,12 @@ public static class TestApp
 
     public static T Vm<T>() where T : class => Ioc.Default.GetRequiredService<T>();
 
-    /// <summary>The main window that App made at start, shown.</summary>
+    /// <summary>The main window that App made at start, shown, with the windows an earlier test left open closed:
+    /// the headless platform keeps every shown window active, so they would own the next message box.</summary>
     public static MainWindow ShowMainWindow()
     {
         var window = (MainWindow)Desktop.MainWindow!;
+        foreach (var other in Desktop.Windows.Where(w => w != window).ToList()) other.Close();
         window.Show();
         return window;
     }
@@ -98,8 +100,8 @@ public static class TestApp
 
 
 /// <summary>Exit shuts the dispatcher down, so its test runs after all others.</summary>
-public class ExitLast : Xunit.ITestCollectionOrderer
+public class ExitLast : Xunit.v3.ITestCollectionOrderer
 {
-    public IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(IEnumerable<Xunit.Abstractions.ITestCollection> collections) =>
-        collections.OrderBy(c => c.DisplayName.EndsWith(nameof(ExitTests)));
+    public IReadOnlyCollection<T> OrderTestCollections<T>(IReadOnlyCollection<T> collections) where T : Xunit.Sdk.ITestCollection =>
+        collections.OrderBy(c => c.TestCollectionDisplayName.Contains(nameof(ExitTests))).ToList();
 }

@@ -13,10 +13,10 @@ public static class CommonHelper
 {
     private static readonly JsonSerializerOptions JsonOptions = new() { WriteIndented = true };
 
-    /// <summary>The active window of the program, else its main window: the owner of dialogs and pickers.</summary>
+    /// <summary>The active window of the program (the last opened, where several report active), else its main window: the owner of dialogs and pickers.</summary>
     public static Window? ActiveWindow =>
         Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop
-            ? desktop.Windows.FirstOrDefault(window => window.IsActive) ?? desktop.MainWindow
+            ? desktop.Windows.LastOrDefault(window => window.IsActive) ?? desktop.MainWindow
             : null;
 
     /// <summary>Shows a dialog over the window of a control; being async void, it writes out its own errors.</summary>
