@@ -5,7 +5,10 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 using Avalonia.VisualTree;
+using System.IO;
+using XboxDownload.Helpers.Utilities;
 using XboxDownload.Models;
+using XboxDownload.Models.Services;
 using XboxDownload.ViewModels.Dialog;
 using XboxDownload.Views;
 using XboxDownload.Views.Dialog;
@@ -91,13 +94,21 @@ public class ServiceTests
         grid.CommitEdit();
         Assert.Equal("xvcf1.xboxlive.com", row.Domain);
         row.Note = "downloads";
-        row.DohServer = vm.DohServersMappings.Single(s => s.Name == "Quad9");
+        grid.CurrentColumn = grid.Columns[2];
+        Assert.True(grid.BeginEdit());
+        await TestApp.Until(() => grid.GetVisualDescendants().OfType<ComboBox>().Any());
+        var servers = grid.GetVisualDescendants().OfType<ComboBox>().First();
+        Assert.Equal(new[] { "Cloudflare", "Cloudflare Security", "Google", "Quad9", "AliDNS", "DNSPod" },
+            servers.Items.Cast<DohServerOption>().Select(s => s.Name));
+        servers.SelectedIndex = 3;
+        grid.CommitEdit();
 
         vm.AddDohHostCommand.Execute(null);
         vm.AddDohHostCommand.Execute(null);
         vm.DeleteEntryCommand.Execute(null);
         Assert.Equal(2, vm.DohHostMappings.Count);
         vm.SaveDohHostsToJsonCommand.Execute(null);
+        Assert.Contains("Quad9", File.ReadAllText(CommonHelper.AppDataPath("DohHosts.json")));
         vm.ClearAllCommand.Execute(null);
         vm.LoadDohHostsFromJsonCommand.Execute(null);
         var loaded = Assert.Single(vm.DohHostMappings);
