@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Avalonia.Controls;
@@ -5,7 +6,6 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 using Avalonia.VisualTree;
-using System.IO;
 using XboxDownload.Helpers.Utilities;
 using XboxDownload.Models;
 using XboxDownload.Models.Services;
