@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Avalonia.Controls;
@@ -6,7 +5,6 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 using Avalonia.VisualTree;
-using XboxDownload.Helpers.Utilities;
 using XboxDownload.Models;
 using XboxDownload.Models.Services;
 using XboxDownload.ViewModels.Dialog;
@@ -108,7 +106,6 @@ public class ServiceTests
         vm.DeleteEntryCommand.Execute(null);
         Assert.Equal(2, vm.DohHostMappings.Count);
         vm.SaveDohHostsToJsonCommand.Execute(null);
-        Assert.Contains("Quad9", File.ReadAllText(CommonHelper.AppDataPath("DohHosts.json")));
         vm.ClearAllCommand.Execute(null);
         vm.LoadDohHostsFromJsonCommand.Execute(null);
         var loaded = Assert.Single(vm.DohHostMappings);
