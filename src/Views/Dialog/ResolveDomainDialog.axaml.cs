@@ -53,8 +53,9 @@ public partial class ResolveDomainDialog : Window
             if (DataContext is ResolveDomainDialogViewModel viewModel && viewModel.SelectedItem is not null)
                 viewModel.SetIpForHostCommand.Execute(viewModel.SelectedItem);
         }
-        catch
+        catch (Exception ex)
         {
+            Console.WriteLine($"SetIpForHost failed: {ex}");
         }
     }
 
@@ -82,8 +83,8 @@ public partial class ResolveDomainDialog : Window
         {
             if (e.Key is not (Key.Enter or Key.Return)) return;
             if (DataContext is not ResolveDomainDialogViewModel viewModel) return;
-            await viewModel.QueryAsync();
             e.Handled = true;
+            await viewModel.QueryAsync();
         }
         catch (Exception ex)
         {
