@@ -1,6 +1,4 @@
 using Avalonia.Controls;
-using System.CodeDom.Compiler;
-using System.Diagnostics.CodeAnalysis;
 using XboxDownload.ViewModels;
 using XboxDownload.ViewModels.Dialog;
 

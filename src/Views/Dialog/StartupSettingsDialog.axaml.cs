@@ -1,6 +1,4 @@
-using System.CodeDom.Compiler;
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 using XboxDownload.ViewModels.Dialog;
 
 namespace XboxDownload.Views.Dialog;
