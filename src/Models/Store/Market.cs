@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Diagnostics.CodeAnalysis;
 using System.Text.RegularExpressions;
 using CommunityToolkit.Mvvm.ComponentModel;
 
@@ -7,21 +5,8 @@ namespace XboxDownload.Models.Store
 {
     public partial class Market : ObservableObject
     {
+        [ObservableProperty]
         private string name = string.Empty;
-        [ExcludeFromCodeCoverage]
-        public string Name
-        {
-            get => name;
-            set
-            {
-                if (!EqualityComparer<string>.Default.Equals(name, value))
-                {
-                    OnPropertyChanging(nameof(Name));
-                    name = value;
-                    OnPropertyChanged(nameof(Name));
-                }
-            }
-        }
         /// <summary>
         /// Country part of Code. The greedy pattern removes everything up to the last hyphen, so
         /// "zh-HK" gives "HK", and a code without a hyphen is returned whole. A null or empty Code

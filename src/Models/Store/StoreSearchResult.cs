@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -9,50 +8,14 @@ using XboxDownload.Helpers.Network;
 
 namespace XboxDownload.Models.Store;
 
-public class StoreSearchResult : ObservableObject
+public partial class StoreSearchResult : ObservableObject
 {
+    [ObservableProperty]
     private string title = string.Empty;
-    public string Title
-    {
-        get => title;
-        set
-        {
-            if (!EqualityComparer<string>.Default.Equals(title, value))
-            {
-                OnPropertyChanging(nameof(Title));
-                title = value;
-                OnPropertyChanged(nameof(Title));
-            }
-        }
-    }
+    [ObservableProperty]
     private string productId = string.Empty;
-    public string ProductId
-    {
-        get => productId;
-        set
-        {
-            if (!EqualityComparer<string>.Default.Equals(productId, value))
-            {
-                OnPropertyChanging(nameof(ProductId));
-                productId = value;
-                OnPropertyChanged(nameof(ProductId));
-            }
-        }
-    }
+    [ObservableProperty]
     private Bitmap? iconBitmap;
-    public Bitmap? IconBitmap
-    {
-        get => iconBitmap;
-        set
-        {
-            if (!EqualityComparer<Bitmap?>.Default.Equals(iconBitmap, value))
-            {
-                OnPropertyChanging(nameof(IconBitmap));
-                iconBitmap = value;
-                OnPropertyChanged(nameof(IconBitmap));
-            }
-        }
-    }
     /// <summary>
     /// Leaves IconBitmap unchanged when url is not absolute, the response is null, or the status is
     /// not a success. Image data that cannot be decoded makes the Bitmap constructor throw to the
