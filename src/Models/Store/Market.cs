@@ -18,7 +18,7 @@ namespace XboxDownload.Models.Store
             {
                 if (!string.IsNullOrEmpty(Code))
                 {
-                    return MyRegex().Replace(Code, string.Empty);
+                    return UpToLastHyphenRegex().Replace(Code, string.Empty);
                 }
                 else
                 {
@@ -30,6 +30,6 @@ namespace XboxDownload.Models.Store
 
 
         [GeneratedRegex("^.*-")]
-        private static partial Regex MyRegex();
+        private static partial Regex UpToLastHyphenRegex();
     }
 }

@@ -36,8 +36,8 @@ public partial class StoreSearchResult : ObservableObject
                 // The whole body is buffered first, so the stream only has to live until the
                 // Bitmap is built.
                 byte[] bytes = await response.Content.ReadAsByteArrayAsync();
-                using MemoryStream steam = new(bytes);
-                IconBitmap = new Bitmap(steam);
+                using MemoryStream stream = new(bytes);
+                IconBitmap = new Bitmap(stream);
             }
         }
         finally
