@@ -30,7 +30,7 @@ public partial class ResolveDomainDialog : Window
         };
         // Tunnel routing sees the press before the grid's own handling, so double-clicks on rows
         // still reach this handler.
-        MyDataGrid.AddHandler(
+        ResolveHostDataGrid.AddHandler(
             PointerPressedEvent,
             OnPointerPressed,
             RoutingStrategies.Tunnel);
